@@ -37,6 +37,37 @@ namespace Captivate_exe_cpp
             ShowInputDialog_UserName("");
         }
 
+        // Asks the user's name and keeps it in m_sUserName when the dialog is closed with OK
+        private void ShowInputDialog_UserName(string i_sUserName)
+        {
+            using (Form l_oDialog = new Form())
+            {
+                l_oDialog.Text = "Zalrilix CBT";
+                l_oDialog.FormBorderStyle = FormBorderStyle.FixedDialog;
+                l_oDialog.StartPosition = FormStartPosition.CenterParent;
+                l_oDialog.ClientSize = new System.Drawing.Size(300, 90);
+
+                Label l_oLabel = new Label();
+                l_oLabel.Text = "Please enter your name:";
+                l_oLabel.SetBounds(10, 10, 280, 20);
+
+                TextBox l_oTextBox = new TextBox();
+                l_oTextBox.Text = i_sUserName;
+                l_oTextBox.SetBounds(10, 32, 280, 20);
+
+                Button l_oOKButton = new Button();
+                l_oOKButton.Text = "OK";
+                l_oOKButton.DialogResult = DialogResult.OK;
+                l_oOKButton.SetBounds(215, 60, 75, 23);
+
+                l_oDialog.Controls.AddRange(new Control[] { l_oLabel, l_oTextBox, l_oOKButton });
+                l_oDialog.AcceptButton = l_oOKButton;
+
+                if (l_oDialog.ShowDialog(this) == DialogResult.OK)
+                    m_sUserName = l_oTextBox.Text;
+            }
+        }
+
         // Webbrowser-ը բացում ա նոր ժամանակացույցը, որպես առանձին պրոցես
         public void StartSimulator_FromWebBrowser(string i_sSimulatorDirectory, string i_sFileName, string i_sArguments)
         {
