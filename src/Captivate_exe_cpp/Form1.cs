@@ -76,7 +76,7 @@ namespace Captivate_exe_cpp
 
             ProcessStartInfo l_oProcessStartInfo = new ProcessStartInfo();
             l_oProcessStartInfo.WorkingDirectory = l_sSimulatorDirectory;
-            l_oProcessStartInfo.FileName= i_sFileName;
+            l_oProcessStartInfo.FileName= Path.Combine(l_sSimulatorDirectory, i_sFileName);
             l_oProcessStartInfo.Arguments = i_sArguments;
             l_oProcessStartInfo.CreateNoWindow = true;
             Process.Start(l_oProcessStartInfo);

@@ -180,4 +180,22 @@ public class Form1Tests
             Assert.Null(Assert.Throws<WebException>(() => l_oClient.DownloadString(l_sURL + "CBT.data")).Response);
         }
     }
+
+    [Fact]
+    public void StartSimulatorRunsTheFileInItsFolder()
+    {
+        string l_sFolder = Path.Combine(Path.GetDirectoryName(typeof(Form1).Assembly.Location), "sim");
+        Directory.CreateDirectory(l_sFolder);
+        string l_sOut = Path.Combine(l_sFolder, "out.txt");
+        File.Delete(l_sOut);
+        File.WriteAllText(Path.Combine(l_sFolder, "run.sh"), "#!/bin/sh\necho \"$@\" > out.tmp\npwd >> out.tmp\nmv out.tmp out.txt\n");
+        Process.Start("chmod", "+x " + Path.Combine(l_sFolder, "run.sh")).WaitForExit();
+
+        using (Form1 l_oForm = new Form1(8080))
+            l_oForm.StartSimulator_FromWebBrowser("sim", "run.sh", "one two");
+
+        for (int i = 0; i < 100 && !File.Exists(l_sOut); i++)
+            Thread.Sleep(100);
+        Assert.Equal(new[] { "one two", l_sFolder }, File.ReadAllLines(l_sOut));
+    }
 }
