@@ -19,7 +19,7 @@ public class Form1Tests
 
     // Starts the program as Main does, with no argument. At each tick of a timer it tries the next step,
     // and goes on to the one after it when the step returns true; after the last one it ends the program.
-    static Form1 Start(params Func<Form1, bool>[] i_aSteps)
+    static void Start(params Func<Form1, bool>[] i_aSteps)
     {
         Form1 l_oForm = null;
         Exception l_oError = null;
@@ -46,7 +46,6 @@ public class Form1Tests
         l_oTimer.Dispose();
         if (l_oError != null)
             throw l_oError;
-        return l_oForm;
     }
 
     // Answers the open dialog, once it is there
