@@ -17,7 +17,7 @@ namespace Captivate_exe_cpp
             m_iIEVersion = webBrowser1.Version.Major;
             if (m_iIEVersion == 9)
             {
-                InitializeWebServerForVista(m_iWebServerPort, @".\data");
+                InitializeWebServerForVista(m_iWebServerPort, System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + @"\data");
             }
 
             this.SuspendLayout();
