@@ -25,10 +25,10 @@ namespace Captivate_exe_cpp
 
         private System.ComponentModel.Container components;
 
-        public Form1(int i_iCUSTOM_FLAG)
+        public Form1(int i_iWebServerPort)
         {
             Shown += new EventHandler(Form1_Shown);
-            m_iWebServerPort = i_iCUSTOM_FLAG;
+            m_iWebServerPort = i_iWebServerPort;
             InitializeComponent();
         }
 
